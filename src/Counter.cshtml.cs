@@ -5,8 +5,8 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using HtmlAgilityPack;
 using Microsoft.AspNetCore.Components;
-using Microsoft.AspNetCore.Components.Layouts;
-using Microsoft.AspNetCore.Components.RenderTree;
+using Microsoft.AspNetCore.Components.Web;
+using Microsoft.AspNetCore.Components.Rendering;
 
 namespace blazor2.Pages
 {
@@ -16,7 +16,7 @@ namespace blazor2.Pages
     {
 
         [Inject]
-        IUriHelper UriHelper { get; set; }
+        NavigationManager UriHelper { get; set; }
         [Inject]
         HttpClient Http { get; set; }
 
@@ -53,7 +53,7 @@ namespace blazor2.Pages
             builder.AddAttribute(4, "class", "form-control");
             builder.AddAttribute(5, "type", "url");
             builder.AddAttribute(6, "placeholder", "比如 https://sports.sina.com.cn/l/2019-05-17/doc-ihvhiews2553952.shtml");
-            builder.AddAttribute(7, "value", BindMethods.GetValue(sinaUrl1));
+            builder.AddAttribute(7, "value", BindConverter.FormatValue(sinaUrl1));
             builder.AddAttribute(8, "onchange", EventCallback.Factory.CreateBinder(this, (string value) => sinaUrl1 = value, sinaUrl1));
             builder.CloseElement();
             builder.CloseElement();
@@ -66,7 +66,7 @@ namespace blazor2.Pages
             builder.AddAttribute(14, "class", "form-control");
             builder.AddAttribute(15, "type", "url");
             builder.AddAttribute(16, "placeholder", "比如 https://sports.sina.com.cn/l/zucaileitai/19069.html");
-            builder.AddAttribute(17, "value", BindMethods.GetValue(sinaUrl2));
+            builder.AddAttribute(17, "value", BindConverter.FormatValue(sinaUrl2));
             builder.AddAttribute(18, "onchange", EventCallback.Factory.CreateBinder(this, (string value) => sinaUrl2 = value, sinaUrl2));
             builder.CloseElement();
             builder.CloseElement();
@@ -77,7 +77,7 @@ namespace blazor2.Pages
             builder.OpenElement(22, "textarea");
             builder.AddAttribute(23, "class", "form-control");
             builder.AddAttribute(24, "placeholder", "自己的下注一行一注");
-            builder.AddAttribute(25, "value", BindMethods.GetValue(myBets));
+            builder.AddAttribute(25, "value", BindConverter.FormatValue(myBets));
             builder.AddAttribute(26, "onchange", EventCallback.Factory.CreateBinder(this, (string value) => myBets = value, myBets));
             builder.CloseElement();
             builder.CloseElement();
@@ -87,7 +87,7 @@ namespace blazor2.Pages
             builder.OpenElement(32, "button");
             builder.AddAttribute(33, "class", "btn btn-primary btn-lg");
             builder.AddAttribute(34, "disabled", disableAnalyzeButton);
-            builder.AddAttribute(35, "onclick", EventCallback.Factory.Create<UIMouseEventArgs>(this, DoAnalyze));
+            builder.AddAttribute(35, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, DoAnalyze));
             builder.AddMarkupContent(36, "开始分析");
             builder.CloseElement();
             builder.CloseElement();
@@ -174,7 +174,7 @@ namespace blazor2.Pages
                 builder.AddAttribute(74, "class", "custom-select");
                 builder.AddAttribute(75, "id", "inputGroupSelect01");
                 builder.AddAttribute(76, "value", exportNumMissesMin);
-                builder.AddAttribute(77, "onchange", EventCallback.Factory.Create<UIChangeEventArgs>(this, (UIChangeEventArgs e) =>
+                builder.AddAttribute(77, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, (ChangeEventArgs e) =>
                 {
                     // Picking a new minimum clears the maximum, because the maximum list below
                     // only offers values at or above the minimum.
@@ -197,7 +197,7 @@ namespace blazor2.Pages
                 builder.OpenElement(83, "select");
                 builder.AddAttribute(84, "class", "custom-select");
                 builder.AddAttribute(85, "id", "inputGroupSelect02");
-                builder.AddAttribute(86, "value", BindMethods.GetValue(exportNumMissesMax));
+                builder.AddAttribute(86, "value", BindConverter.FormatValue(exportNumMissesMax));
                 builder.AddAttribute(87, "onchange", EventCallback.Factory.CreateBinder(this, (string value) => exportNumMissesMax = value, exportNumMissesMax));
                 builder.AddMarkupContent(88, "<option selected></option>");
                 if (!string.IsNullOrEmpty(exportNumMissesMin))
@@ -222,7 +222,7 @@ namespace blazor2.Pages
                 builder.OpenElement(94, "button");
                 builder.AddAttribute(95, "class", "btn btn-outline-secondary");
                 builder.AddAttribute(96, "type", "button");
-                builder.AddAttribute(97, "onclick", EventCallback.Factory.Create<UIMouseEventArgs>(this, ExportData));
+                builder.AddAttribute(97, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ExportData));
                 builder.AddMarkupContent(98, "个的每一个注");
                 builder.CloseElement();
                 builder.CloseElement();
@@ -232,7 +232,7 @@ namespace blazor2.Pages
                 builder.AddAttribute(101, "class", "input-group mb-3");
                 builder.OpenElement(102, "textarea");
                 builder.AddAttribute(103, "class", "form-control");
-                builder.AddAttribute(104, "value", BindMethods.GetValue(exportBets));
+                builder.AddAttribute(104, "value", BindConverter.FormatValue(exportBets));
                 builder.AddAttribute(105, "onchange", EventCallback.Factory.CreateBinder(this, (string value) => exportBets = value, exportBets));
                 builder.CloseElement();
                 builder.CloseElement();

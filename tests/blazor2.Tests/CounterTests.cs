@@ -79,8 +79,8 @@ namespace blazor2.Tests
             cut.Find("button.btn-primary").Click();
             Assert.Equal(Article, cut.FindAll("input")[0].GetAttribute("value"));
             Assert.Equal(Arena, cut.FindAll("input")[1].GetAttribute("value"));
-            Assert.Equal(new[] { "GYYYYYYYYYYYYY", "GYYYGYYYYGYYYY", "GYYYGYYYYGYYYY" }, cut.FindAll("tbody tr").Skip(12).Select(Colours));
-            Assert.Equal(new[] { "", "1 (1注)", "3 (2注)" }, Texts(cut, "#inputGroupSelect01 option"));
+            Assert.Equal(new[] { "GYGYYYYYYYYYYY", "GYYYGYYYYGYYYY", "GYGYGYYYYGYYYY" }, cut.FindAll("tbody tr").Skip(12).Select(Colours));
+            Assert.Equal(new[] { "", "2 (1注)", "3 (1注)", "4 (1注)" }, Texts(cut, "#inputGroupSelect01 option"));
         }
 
         [Fact]
@@ -88,13 +88,13 @@ namespace blazor2.Tests
         {
             var cut = Render<Counter>();
             cut.Find("button.btn-primary").Click();
-            cut.Find("#inputGroupSelect01").Change("1");
+            cut.Find("#inputGroupSelect01").Change("2");
             cut.Find("#inputGroupSelect02").Change("3");
             cut.Find("button.btn-outline-secondary").Click();
-            Assert.Equal("03333033313310\n01111011131130\n01311011131130\n", cut.FindAll("textarea")[1].GetAttribute("value"));
+            Assert.Equal("03333033313310\n01111011131130\n", cut.FindAll("textarea")[1].GetAttribute("value"));
 
             cut.Find("#inputGroupSelect01").Change("3");
-            Assert.Equal(new[] { "", "3 (2注)" }, Texts(cut, "#inputGroupSelect02 option"));
+            Assert.Equal(new[] { "", "3 (1注)", "4 (1注)" }, Texts(cut, "#inputGroupSelect02 option"));
             Assert.Equal("", cut.Find("#inputGroupSelect02").GetAttribute("value"));
             cut.Find("button.btn-outline-secondary").Click();
             Assert.Equal("", cut.FindAll("textarea")[1].GetAttribute("value"));

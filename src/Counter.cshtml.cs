@@ -87,7 +87,18 @@ namespace blazor2.Pages
             builder.OpenElement(32, "button");
             builder.AddAttribute(33, "class", "btn btn-primary btn-lg");
             builder.AddAttribute(34, "disabled", disableAnalyzeButton);
-            builder.AddAttribute(35, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, DoAnalyze));
+            builder.AddAttribute(35, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, async () =>
+            {
+                try
+                {
+                    await DoAnalyze();
+                }
+                catch (Exception e)
+                {
+                    debugInfo = "分析失败：" + e.Message;
+                    disableAnalyzeButton = false;
+                }
+            }));
             builder.AddMarkupContent(36, "开始分析");
             builder.CloseElement();
             builder.CloseElement();
@@ -248,7 +259,8 @@ namespace blazor2.Pages
         private async Task DoAnalyze ()
         {
             // Keeps the button disabled across the awaits below so that a second click cannot
-            // start an overlapping run. It is re-enabled only at the end of this method.
+            // start an overlapping run. It is re-enabled at the end of this method, or by the
+            // button's handler when the run fails.
             disableAnalyzeButton = true;
             // With both addresses empty, a sample pair of pages and sample bets are filled in so
             // the page can be tried without input.
@@ -299,7 +311,13 @@ namespace blazor2.Pages
                 HtmlDocument htmlDocument1 = new HtmlDocument();
                 htmlDocument1.LoadHtml(responseString1);
                 var sinaTable1 = htmlDocument1.GetElementbyId("artibody");
-                var sinaTables1 = sinaTable1.SelectNodes("./table");
+                var sinaTables1 = sinaTable1?.SelectNodes("./table");
+                if (!response1.IsSuccessStatusCode || sinaTables1 == null)
+                {
+                    debugInfo = "网址1打不开或者没有专家推荐的表格！";
+                    disableAnalyzeButton = false;
+                    return;
+                }
 
                 // For sinaTable1 only, we grab the bets and momments of experts as they were written into the webpage.
 
@@ -376,7 +394,13 @@ namespace blazor2.Pages
                 HtmlDocument htmlDocument2 = new HtmlDocument();
                 htmlDocument2.LoadHtml(responseString2);
                 var table = htmlDocument2.GetElementbyId("maintablebody");
-                var tableRows = table.SelectNodes("./tr");
+                var tableRows = table?.SelectNodes("./tr");
+                if (!response2.IsSuccessStatusCode || tableRows == null)
+                {
+                    debugInfo = "网址2打不开或者没有媒体擂台的表格！";
+                    disableAnalyzeButton = false;
+                    return;
+                }
 
                 var rowTwo = tableRows[1].SelectNodes("./td");
                 // Row 1 holds the teams, each taken from the link inside its cell.
@@ -432,7 +456,7 @@ namespace blazor2.Pages
                     matches.Add(choice);
                 }
             }
-            else
+            else if (providers1.Count > 0 && providers2.Count > 0)
             {
                 // Being here means providers1.Count > 0 and providers2.Count > 0
                 var sameMatches = true;
@@ -483,9 +507,8 @@ namespace blazor2.Pages
                         {
                             // This is a substring test, so an expert cell holding several picks
                             // counts each of them. For example, a cell "31" matches a pick of "3"
-                            // or "1". The index i also requires every expert bet to have at least
-                            // as many choices as this bet.
-                            has_match_sub = has_match_sub || providerBet.Choices[i].IndexOf(bet.Choices[i]) != -1;
+                            // or "1". A pick past the end of an expert bet matches nothing in it.
+                            has_match_sub = has_match_sub || (i < providerBet.Choices.Count && providerBet.Choices[i].IndexOf(bet.Choices[i]) != -1);
                         }
                         if (has_match_sub)
                         {

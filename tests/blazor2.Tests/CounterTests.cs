@@ -38,14 +38,24 @@ namespace blazor2.Tests
         [Fact]
         public void AnalyzesTheArticleMarkingPicksThatSomeExpertMade()
         {
-            var cut = Analyze(Article.Replace("https", "http"), "", "03333033313310\n\n13333033313310\n");
+            var cut = Analyze(Article.Replace("https", "http"), "", "03333033313310\n\n13333033313310\n033330333133100");
             Assert.Equal(new[] { "王一-1", "李二-1", "你自己" }, Texts(cut, "tbody th"));
             Assert.Equal(14, cut.FindAll("thead th").Count);
             Assert.Equal("曼城 vs 沃特福德", cut.Find("thead th").TextContent);
             Assert.Equal("31", cut.FindAll("tbody tr")[4].Children[0].TextContent);
             var own = cut.FindAll("tbody tr").Skip(6).Select(Colours);
-            Assert.Equal(new[] { "GYGYYYYYYYYYYY", "YYGYYYYYYYYYYY" }, own);
-            Assert.Equal(new[] { "", "1 (1注)", "2 (1注)" }, Texts(cut, "#inputGroupSelect01 option"));
+            Assert.Equal(new[] { "GYGYYYYYYYYYYY", "YYGYYYYYYYYYYY", "GYGYYYYYYYYYYYG" }, own);
+            Assert.Equal(new[] { "", "1 (1注)", "2 (1注)", "3 (1注)" }, Texts(cut, "#inputGroupSelect01 option"));
+
+            cut.FindAll("input")[0].Change(Article.Replace(".shtml", "x.shtml"));
+            cut.Find("button.btn-primary").Click();
+            Assert.Equal("网址1打不开或者没有专家推荐的表格！", cut.Find("pre").TextContent);
+
+            cut.FindAll("input")[0].Change(Article);
+            sina.Change = page => page.Replace("tbody>", "tr>");
+            cut.Find("button.btn-primary").Click();
+            Assert.StartsWith("分析失败：", cut.Find("pre").TextContent);
+            Assert.False(cut.Find("button.btn-primary").HasAttribute("disabled"));
         }
 
         [Fact]
@@ -57,6 +67,10 @@ namespace blazor2.Tests
             var rows = cut.FindAll("tbody tr");
             Assert.Equal(8, rows.Count);
             Assert.Equal("33103130311303", string.Concat(rows[1].Children.Select(td => td.TextContent)));
+
+            cut.FindAll("input")[1].Change(Arena.Replace("19069", "1"));
+            cut.Find("button.btn-primary").Click();
+            Assert.Equal("网址2打不开或者没有媒体擂台的表格！", cut.Find("pre").TextContent);
         }
 
         [Fact]
@@ -122,7 +136,7 @@ namespace blazor2.Tests
     }
 
     /// <summary>
-    /// Answers https requests only, with the stub's page at the request path.
+    /// Answers https requests only, with the stub's page at the request path, or 404 where there is none.
     /// </summary>
     internal class SinaPages : HttpMessageHandler
     {
@@ -131,7 +145,7 @@ namespace blazor2.Tests
         protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
         {
             var file = Path.Combine(AppContext.BaseDirectory, "sina", request.RequestUri.AbsolutePath.TrimStart('/'));
-            var response = request.RequestUri.Scheme == "https"
+            var response = request.RequestUri.Scheme == "https" && File.Exists(file)
                 ? new HttpResponseMessage { Content = new StringContent(Change(File.ReadAllText(file))) }
                 : new HttpResponseMessage(HttpStatusCode.NotFound);
             return Task.FromResult(response);

@@ -543,20 +543,20 @@ namespace blazor2.Pages
             // That is why we are i<max and not i<=max.
             for (int i = 0; i < maxNumMisses; i++)
             {
-                var num = i + 1;
-                var num2 = 0;
+                var numMisses = i + 1;
+                var numBets = 0;
                 var betsSelect = new List<Bet>();
                 for (int j = 0; j < consumer.Bets.Count; j++)
                 {
-                    if (consumer.Predictions[j].NumMisses == num)
+                    if (consumer.Predictions[j].NumMisses == numMisses)
                     {
-                        num2++;
+                        numBets++;
                         betsSelect.Add(consumer.Bets[j]);
                     }
                 }
-                if (num2 > 0)
+                if (numBets > 0)
                 {
-                    exportSelects.Add(new ExportSelect { NumMisses = num, NumBets = num2, Bets = betsSelect });
+                    exportSelects.Add(new ExportSelect { NumMisses = numMisses, NumBets = numBets, Bets = betsSelect });
                 }
             }
 

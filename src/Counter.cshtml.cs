@@ -488,7 +488,7 @@ namespace blazor2.Pages
             // Lines are split only on Environment.NewLine. Empty lines are dropped on the next
             // line, so blank lines in the textarea never become bets.
             var myBets2 = (myBets ?? string.Empty).Split(new[] { Environment.NewLine }, StringSplitOptions.None).ToList();
-            myBets2 = myBets2.Where(b => !b.Equals(string.Empty)).Select(b => b).ToList();
+            myBets2 = myBets2.Where(b => !b.Equals(string.Empty)).ToList();
             foreach (var myBet in myBets2)
             {
                 // Each character of a trimmed line is one pick. The line "03333033313310" gives 14

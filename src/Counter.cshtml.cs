@@ -444,16 +444,16 @@ namespace blazor2.Pages
 
             if (providers1.Count > 0 && providers2.Count == 0)
             {
-                foreach (var choice in providers1[0].Teams)
+                foreach (var team in providers1[0].Teams)
                 {
-                    matches.Add(choice);
+                    matches.Add(team);
                 }
             }
             else if (providers1.Count == 0 && providers2.Count > 0)
             {
-                foreach (var choice in providers2[0].Teams)
+                foreach (var team in providers2[0].Teams)
                 {
-                    matches.Add(choice);
+                    matches.Add(team);
                 }
             }
             else if (providers1.Count > 0 && providers2.Count > 0)
@@ -470,9 +470,9 @@ namespace blazor2.Pages
                 }
                 if (sameMatches)
                 {
-                    foreach (var choice in providers1[0].Teams)
+                    foreach (var team in providers1[0].Teams)
                     {
-                        matches.Add(choice);
+                        matches.Add(team);
                     }
                 }
                 else
